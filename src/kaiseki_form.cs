@@ -768,6 +768,12 @@ namespace mini_roga_read
 		}
 		#endregion
 
+		[STAThread]
+		static void Main() 
+		{
+			Application.Run(new kaiseki_form());
+		}
+
 		private void kaiseki_form_Load(object sender, System.EventArgs e)
 		{
 	
@@ -1119,7 +1125,7 @@ namespace mini_roga_read
 
 		void draw_setup()
 		{
-			this.canvas.Width=k_splitter.Left;
+			this.canvas.Width=box.Width;
 			this.canvas.Height=box.Top;
 
 			x_start=50;
@@ -1338,6 +1344,78 @@ namespace mini_roga_read
 				g_kasokudo[i]=kasokudo[i]/9.80665;
 			}
 		}
+		void manual_bairitu_keisan()
+		{
+			int i=0;
+			//馬力×マニュアル倍率
+			for(i=0;i<data_count;i++)
+			{
+				ps[i]=ps[i]*(double)manual_hosei_box.Value;
+			}
+		}
+
+		void idou_keisan(int n,double	[]data)
+		{
+			int i=0;
+			int j=0;
+			int start=0;
+			int end=0;
+			//移動平均 端では範囲を縮める
+			for(i=0;i<data_count;i++)
+			{
+				start=i-n/2;
+				end=start+n;
+				if(start<0)start=0;
+				if(end>data_count)end=data_count;
+				idou_ps[i]=0;
+				idou_rpm[i]=0;
+				for(j=start;j<end;j++)
+				{
+					idou_ps[i]=idou_ps[i]+data[j];
+					idou_rpm[i]=idou_rpm[i]+rpm[j];
+				}
+				idou_ps[i]=idou_ps[i]/(end-start);
+				idou_rpm[i]=idou_rpm[i]/(end-start);
+			}
+		}
+
+		double	[]dft_keisan(double	[]data)
+		{
+			int i=0;
+			int k=0;
+			int n=data.Length;
+			int level=(int)dft_box.Value;
+			double	re=0;
+			double	im=0;
+			double	w=0;
+			double	[]return_data;
+
+			//低い周波数成分(0～抽出レベル)だけで再合成する
+			return_data=new double[n];
+			for(k=0;k<=level && k<n;k++)
+			{
+				re=0;
+				im=0;
+				for(i=0;i<n;i++)
+				{
+					w=2*Math.PI*k*i/n;
+					re=re+data[i]*Math.Cos(w);
+					im=im+data[i]*Math.Sin(w);
+				}
+				if(k!=0)
+				{
+					re=re*2;
+					im=im*2;
+				}
+				for(i=0;i<n;i++)
+				{
+					w=2*Math.PI*k*i/n;
+					return_data[i]=return_data[i]+(re*Math.Cos(w)+im*Math.Sin(w))/n;
+				}
+			}
+			return return_data;
+		}
+
 		void idou_torque_keisan()
 		{
 			int i=0;
@@ -1396,6 +1474,41 @@ namespace mini_roga_read
 			//dftフィルターをかける
 			dft_ps=dft_keisan(ps);
 			dft_torque=torque_keisan(dft_ps);
+		}
+
+		void paint()
+		{
+			//ファイル読み込み前は描かない
+			if(file_open_flag==false)return;
+
+			Graphics g=this.canvas.CreateGraphics();
+			g.Clear(canvas.BackColor);
+			g.Dispose();
+
+			all_keisan();
+
+			if(idou_ps_ch.Checked)
+				draw_ps("blue",idou_ps,idou_rpm);
+			if(idou_torque_ch.Checked)
+				draw_torque("blue",idou_torque,idou_rpm);
+			if(sonsitu_hosei_ch_box.Checked)
+			{
+				//走行抵抗を加算した後輪出力
+				net_ps_keisan(dft_ps,r_ps);
+				if(dft_ps_ch.Checked)
+					draw_ps("red",net_ps,rpm);
+				if(dft_torque_ch.Checked)
+					draw_torque("red",torque_keisan(net_ps),rpm);
+			}
+			else
+			{
+				if(dft_ps_ch.Checked)
+					draw_ps("red",dft_ps,rpm);
+				if(dft_torque_ch.Checked)
+					draw_torque("red",dft_torque,rpm);
+			}
+			if(r_ps_ch.Checked)
+				draw_ps("green",r_ps,rpm);
 		}
 
 
