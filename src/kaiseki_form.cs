@@ -1011,10 +1011,10 @@ namespace mini_roga_read
 
 			j=0;
 			// A tail as long as the data itself is appended. It starts at the final rpm and
-			// changes by end_up per sample.
+			// falls by end_up per sample.
 			for(i=data_count;i<data_count+data_count;i++)
 			{
-				buf2[i]=rpm[data_count-1]+end_up*(i-data_count);
+				buf2[i]=rpm[data_count-1]-end_up*(i-data_count);
 				j++;
 			}
 
@@ -1154,6 +1154,7 @@ namespace mini_roga_read
 			System.Drawing.Font drawFont = new Font("ＭＳ Ｐ ゴシック", 10);
 			System.Drawing.SolidBrush drawBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
 			
+			pen.Dispose();
 			pen=new Pen(Color.LightGray, 1 );
 			for(i=0;i<rpm_box.Value/1000+1;i++)
 			{
@@ -1161,6 +1162,7 @@ namespace mini_roga_read
 				g.DrawLine(pen,x_start+x_step*i,y_top,x_start+x_step*i,y_end);
 				g.DrawString(i.ToString(), drawFont, drawBrush,x_start+x_step*i-5, y_end+6);
 			}
+			pen.Dispose();
 			pen=new Pen(Color.LightGray, 1 );
 			for(i=0;i<11;i++)
 			{
@@ -1171,6 +1173,7 @@ namespace mini_roga_read
 			g.Dispose();
 			pen.Dispose();
 			drawBrush.Dispose();
+			drawFont.Dispose();
 		}
 
 		void draw_ps(string color,double []ps_data,double []rpm_data)
@@ -1203,6 +1206,7 @@ namespace mini_roga_read
 			g.Dispose();
 			p.Dispose();
 			drawBrush.Dispose();
+			drawFont.Dispose();
 		
 		}
 
@@ -1232,6 +1236,7 @@ namespace mini_roga_read
 			g.Dispose();
 			p.Dispose();
 			drawBrush.Dispose();
+			drawFont.Dispose();
 		
 		}
 

@@ -92,7 +92,9 @@ namespace mini_roga_read.Tests
 			Assert.True((bool)get(seen,"file_open_flag"));
 			Assert.Equal(1.6,(double)get(seen,"gear_data"));
 			int count=(int)get(seen,"data_count");
-			Assert.Equal(count,((double[])get(seen,"rpm")).Length);
+			double[] rpm=(double[])get(seen,"rpm");
+			Assert.Equal(count,rpm.Length);
+			Assert.True(rpm[count-1]<rpm[count-1-(int)get(seen,"del_data")]);
 			double max=0;
 			foreach(double p in (double[])get(seen,"dft_ps"))
 				max=Math.Max(max,p);
