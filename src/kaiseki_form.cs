@@ -21,7 +21,7 @@ namespace mini_roga_read
 		private System.Windows.Forms.GroupBox groupBox2;
 		private System.Windows.Forms.GroupBox groupBox3;
 		private System.Windows.Forms.Button hozon_button;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button tojiru_button;
 		
 		private System.Windows.Forms.GroupBox groupBox4;
 		private System.Windows.Forms.NumericUpDown ps_box;
@@ -166,7 +166,7 @@ namespace mini_roga_read
 			this.label6 = new System.Windows.Forms.Label();
 			this.rpm_box = new System.Windows.Forms.NumericUpDown();
 			this.hozon_button = new System.Windows.Forms.Button();
-			this.button1 = new System.Windows.Forms.Button();
+			this.tojiru_button = new System.Windows.Forms.Button();
 			this.groupBox6 = new System.Windows.Forms.GroupBox();
 			this.sampling_time_box = new System.Windows.Forms.NumericUpDown();
 			this.label9 = new System.Windows.Forms.Label();
@@ -205,7 +205,7 @@ namespace mini_roga_read
 																			  this.groupBox3,
 																			  this.groupBox4,
 																			  this.hozon_button,
-																			  this.button1});
+																			  this.tojiru_button});
 			this.box.Dock = System.Windows.Forms.DockStyle.Bottom;
 			this.box.Location = new System.Drawing.Point(0, 357);
 			this.box.Name = "box";
@@ -593,14 +593,14 @@ namespace mini_roga_read
 			this.hozon_button.Text = "一括保存";
 			this.hozon_button.Click += new System.EventHandler(this.hozon_button_Click);
 			// 
-			// button1
+			// tojiru_button
 			// 
-			this.button1.Location = new System.Drawing.Point(504, 152);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(120, 40);
-			this.button1.TabIndex = 2;
-			this.button1.Text = "×閉じる";
-			this.button1.Click += new System.EventHandler(this.button1_Click);
+			this.tojiru_button.Location = new System.Drawing.Point(504, 152);
+			this.tojiru_button.Name = "tojiru_button";
+			this.tojiru_button.Size = new System.Drawing.Size(120, 40);
+			this.tojiru_button.TabIndex = 2;
+			this.tojiru_button.Text = "×閉じる";
+			this.tojiru_button.Click += new System.EventHandler(this.tojiru_button_Click);
 			// 
 			// groupBox6
 			// 
@@ -661,7 +661,7 @@ namespace mini_roga_read
 			this.kihon_ps_ch.TabIndex = 2;
 			this.kihon_ps_ch.Text = "基本馬力";
 			this.kihon_ps_ch.Visible = false;
-			this.kihon_ps_ch.CheckedChanged += new System.EventHandler(this.checkBox1_CheckedChanged);
+			this.kihon_ps_ch.CheckedChanged += new System.EventHandler(this.kihon_ps_ch_CheckedChanged);
 			// 
 			// kihon_torque_ch
 			// 
@@ -672,7 +672,7 @@ namespace mini_roga_read
 			this.kihon_torque_ch.TabIndex = 2;
 			this.kihon_torque_ch.Text = "基本トルク";
 			this.kihon_torque_ch.Visible = false;
-			this.kihon_torque_ch.CheckedChanged += new System.EventHandler(this.checkBox5_CheckedChanged);
+			this.kihon_torque_ch.CheckedChanged += new System.EventHandler(this.kihon_torque_ch_CheckedChanged);
 			// 
 			// label7
 			// 
@@ -1537,7 +1537,7 @@ namespace mini_roga_read
 		paint();
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void tojiru_button_Click(object sender, System.EventArgs e)
 		{
 			Close();
 		}
@@ -1599,12 +1599,12 @@ namespace mini_roga_read
 			paint();
 		}
 
-		private void checkBox1_CheckedChanged(object sender, System.EventArgs e)
+		private void kihon_ps_ch_CheckedChanged(object sender, System.EventArgs e)
 		{
 			paint();
 		}
 
-		private void checkBox5_CheckedChanged(object sender, System.EventArgs e)
+		private void kihon_torque_ch_CheckedChanged(object sender, System.EventArgs e)
 		{
 			paint();
 		}

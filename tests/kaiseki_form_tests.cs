@@ -268,7 +268,7 @@ namespace mini_roga_read.Tests
 			((NumericUpDown)get(f,"idou_box")).Value=30;
 			((NumericUpDown)get(f,"rpm_box")).Value=15000;
 			((CheckBox)get(f,"dft_torque_ch")).Checked=false;
-			((Button)get(f,"button1")).PerformClick();
+			((Button)get(f,"tojiru_button")).PerformClick();
 			Application.DoEvents();
 			Assert.True(f.IsDisposed);
 
