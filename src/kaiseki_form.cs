@@ -1055,24 +1055,24 @@ namespace mini_roga_read
 		{	
 
 			// para.ini must hold exactly this order of 14 numeric lines.
-			StreamReader peara = new StreamReader(cf+"\\para.ini", System.Text.Encoding.Default);
+			StreamReader para = new StreamReader(cf+"\\para.ini", System.Text.Encoding.Default);
 
-			air_data=double.Parse(peara.ReadLine());//空気抵抗係数
-			korogari_data=double.Parse(peara.ReadLine());//転がり抵抗定数
-			tire_data=double.Parse(peara.ReadLine());//後輪直径
-			rider_weight_data=double.Parse(peara.ReadLine());//ライダー重量
-			machine_weight_data=double.Parse(peara.ReadLine());//自転車重量
-			itizi_data=double.Parse(peara.ReadLine());//一次減速比
-			drive_data=double.Parse(peara.ReadLine());//エンジン歯数
-			driven_data=double.Parse(peara.ReadLine());//クランク歯数
+			air_data=double.Parse(para.ReadLine());//空気抵抗係数
+			korogari_data=double.Parse(para.ReadLine());//転がり抵抗定数
+			tire_data=double.Parse(para.ReadLine());//後輪直径
+			rider_weight_data=double.Parse(para.ReadLine());//ライダー重量
+			machine_weight_data=double.Parse(para.ReadLine());//自転車重量
+			itizi_data=double.Parse(para.ReadLine());//一次減速比
+			drive_data=double.Parse(para.ReadLine());//エンジン歯数
+			driven_data=double.Parse(para.ReadLine());//クランク歯数
 			
-			gear1=double.Parse(peara.ReadLine());	
-			gear2=double.Parse(peara.ReadLine());
-			gear3=double.Parse(peara.ReadLine());
-			gear4=double.Parse(peara.ReadLine());
-			gear5=double.Parse(peara.ReadLine());
-			gear6=double.Parse(peara.ReadLine());
-			peara.Close();
+			gear1=double.Parse(para.ReadLine());	
+			gear2=double.Parse(para.ReadLine());
+			gear3=double.Parse(para.ReadLine());
+			gear4=double.Parse(para.ReadLine());
+			gear5=double.Parse(para.ReadLine());
+			gear6=double.Parse(para.ReadLine());
+			para.Close();
 
 		}
 
@@ -1270,24 +1270,24 @@ namespace mini_roga_read
 
 			//単位はｍ/秒、キロジュール/秒（=kW）
 			int i=0;
-			const double	des	=735.49875;
-			double	[]hoge;
+			const double	watt_per_ps	=735.49875;
+			double	[]energy;
 			//単位：Nm/s= J/s = W → kW = W/1000
 			//馬力:1PS＝735.49875W
-			hoge=new double[data_count];
-			double	era;
-			era=rider_weight_data+machine_weight_data;
+			energy=new double[data_count];
+			double	weight;
+			weight=rider_weight_data+machine_weight_data;
 			for(i=0;i<data_count;i++)
 			{
 				// Kinetic energy 0.5·m·v² uses rider plus machine weight as the mass.
-				hoge[i]=0.5*era*speed[i]*speed[i];
+				energy[i]=0.5*weight*speed[i]*speed[i];
 			}
 			ps[0]=0;
 			for(i=0;i<data_count-1;i++)
 			{
 				// Power is the rate of change of kinetic energy between neighbouring samples,
 				// divided by 735.49875 W per PS. ps[0] has no earlier sample, so it stays 0.
-				ps[i+1]=((hoge[i+1]-hoge[i])/(time[i+1]-time[i]))/des;
+				ps[i+1]=((energy[i+1]-energy[i])/(time[i+1]-time[i]))/watt_per_ps;
 			}
 		}
 
