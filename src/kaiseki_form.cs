@@ -819,13 +819,10 @@ namespace mini_roga_read
 			int	i,j,k,m;
 			int	sa_del_data=0;
 			int	sa_keisan_kaisu=100;//5msec
-			double	temp_time=0;
-			double	step_time,step_rpm,l_time,l_rpm;
-			double	buf_time;
+			double	step_time,step_rpm;
 			double	[]all_time;//時間
 			double	[]all_rpm;//エンジン回転数
 
-			double	tyoseibi=0;
 			double	up_s=0.6;
 			double	[]buf;//エンジン回転数
 			double	[]buf2;//エンジン回転数
@@ -842,7 +839,6 @@ namespace mini_roga_read
 			// The arrays hold m+1 entries. A file with more pairs than that overruns them.
 			time=new double[m+1];//時間
 			rpm=new double[m+1];//エンジン回転数
-			m=0;
 
 			while(scsv.Peek() != -1)
 			{
@@ -871,7 +867,6 @@ namespace mini_roga_read
 			all_time=new double[(data_count)*sa_keisan_kaisu];//時間
 			all_rpm=new double[(data_count)*sa_keisan_kaisu];//エンジン回転数
 
-			sa_keisan_kaisu=100;//5msec
 			m=0;
 			for(i=0;i<data_count-1;i++)
 			{
@@ -1009,13 +1004,11 @@ namespace mini_roga_read
 				buf2[i]=rpm[i];//エンジン回転数
 			}
 
-			j=0;
 			// A tail as long as the data itself is appended. It starts at the final rpm and
 			// falls by end_up per sample.
 			for(i=data_count;i<data_count+data_count;i++)
 			{
 				buf2[i]=rpm[data_count-1]-end_up*(i-data_count);
-				j++;
 			}
 
 			
@@ -1154,16 +1147,12 @@ namespace mini_roga_read
 			System.Drawing.Font drawFont = new Font("ＭＳ Ｐ ゴシック", 10);
 			System.Drawing.SolidBrush drawBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
 			
-			pen.Dispose();
-			pen=new Pen(Color.LightGray, 1 );
 			for(i=0;i<rpm_box.Value/1000+1;i++)
 			{
 				//each step
 				g.DrawLine(pen,x_start+x_step*i,y_top,x_start+x_step*i,y_end);
 				g.DrawString(i.ToString(), drawFont, drawBrush,x_start+x_step*i-5, y_end+6);
 			}
-			pen.Dispose();
-			pen=new Pen(Color.LightGray, 1 );
 			for(i=0;i<11;i++)
 			{
 				g.DrawLine(pen,x_start,y_end-y_step*i,x_end,y_end-y_step*i);
@@ -1181,8 +1170,6 @@ namespace mini_roga_read
 			int i=0;
 			Graphics g=this.canvas.CreateGraphics();
 			Pen p=new Pen(Color.Red, 1 );
-			System.Drawing.Font drawFont = new Font("ＭＳ Ｐ ゴシック", 10);
-			System.Drawing.SolidBrush drawBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
 
 			if(color=="red")
 				p=new Pen(Color.Red, 1 );
@@ -1205,8 +1192,6 @@ namespace mini_roga_read
 			}
 			g.Dispose();
 			p.Dispose();
-			drawBrush.Dispose();
-			drawFont.Dispose();
 		
 		}
 
@@ -1215,8 +1200,6 @@ namespace mini_roga_read
 			int i=0;
 			Graphics g=this.canvas.CreateGraphics();
 			Pen p=new Pen(Color.Red, 1 );
-			System.Drawing.Font drawFont = new Font("ＭＳ Ｐ ゴシック", 10);
-			System.Drawing.SolidBrush drawBrush = new System.Drawing.SolidBrush(System.Drawing.Color.Black);
 
 			if(color=="red")
 				p=new Pen(Color.LightSalmon, 1 );
@@ -1235,8 +1218,6 @@ namespace mini_roga_read
 			}
 			g.Dispose();
 			p.Dispose();
-			drawBrush.Dispose();
-			drawFont.Dispose();
 		
 		}
 
