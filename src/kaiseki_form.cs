@@ -864,8 +864,8 @@ namespace mini_roga_read
 			rpm[data_read_count]=0;
 
 			//eq＝マスデータ取り込み
-			all_time=new double[(data_count)*sa_keisan_kaisu];//時間
-			all_rpm=new double[(data_count)*sa_keisan_kaisu];//エンジン回転数
+			all_time=new double[data_count*sa_keisan_kaisu];//時間
+			all_rpm=new double[data_count*sa_keisan_kaisu];//エンジン回転数
 
 			m=0;
 			for(i=0;i<data_count-1;i++)
@@ -887,7 +887,7 @@ namespace mini_roga_read
 			double	sampling_time=0;
 			double	temp_slptime=0;
 
-			sampling_time=(double)(sampling_time_box.Value);
+			sampling_time=(double)sampling_time_box.Value;
 			// The resample length is estimated from the last interpolated time divided by the
 			// chosen interval. Example: 12.0 s at 0.01 s gives 1200.
 			data_count=(int)(all_time[m]/sampling_time);
@@ -948,7 +948,7 @@ namespace mini_roga_read
 			for(i=0;i<up_count;i++)
 			{
 				// Prepended samples are spaced by the sampling interval and rise linearly from 0.
-				buf[i]=(double)(sampling_time_box.Value)*i;
+				buf[i]=(double)sampling_time_box.Value*i;
 				buf2[i]=up_s*i;
 			}
 
@@ -1131,7 +1131,7 @@ namespace mini_roga_read
 			x_step=(x_end-x_start)/(float)(rpm_box.Value/1000);
 			y_step=(y_end-y_top)/10;
 
-			x_up=(x_end-x_start)/(float)(rpm_box.Value);
+			x_up=(x_end-x_start)/(float)rpm_box.Value;
 			// The vertical axis always has 10 divisions. ps_box and torque_box set the value of
 			// one division.
 			ps_up=(y_end-y_top)/(float)(ps_box.Value*10);
@@ -1156,8 +1156,8 @@ namespace mini_roga_read
 			for(i=0;i<11;i++)
 			{
 				g.DrawLine(pen,x_start,y_end-y_step*i,x_end,y_end-y_step*i);
-				g.DrawString(ToRoundDown((double)((decimal)i*ps_box.Value),1).ToString(), drawFont, drawBrush,x_start-35,y_end-y_step*i-7);
-				g.DrawString(ToRoundDown((double)((decimal)i*torque_box.Value),2).ToString(), drawFont, drawBrush,x_end+5,y_end-y_step*i-7);
+				g.DrawString(ToRoundDown((double)(i*ps_box.Value),1).ToString(), drawFont, drawBrush,x_start-35,y_end-y_step*i-7);
+				g.DrawString(ToRoundDown((double)(i*torque_box.Value),2).ToString(), drawFont, drawBrush,x_end+5,y_end-y_step*i-7);
 			}
 			g.Dispose();
 			pen.Dispose();
@@ -1631,11 +1631,11 @@ namespace mini_roga_read
 			{
 				scsv.WriteLine((0.01*k).ToString()+ ","+
 					rpm[i].ToString()+ ","+
-					(speed_put_buf[i]).ToString()+ ","+
+					speed_put_buf[i].ToString()+ ","+
 					dft_ps[i].ToString()+ ","+
 					dft_torque[i].ToString()+ ","+
 					(dft_ps[i]+r_ps[i]).ToString()+ ","+
-					(temp_ps[i]).ToString()+ ","+
+					temp_ps[i].ToString()+ ","+
 					kasokudo[i].ToString()+ ","+
 					g_kasokudo[i].ToString()+ ","+
 					r_ps[i].ToString());	
